@@ -1,0 +1,26 @@
+using System.Windows.Controls;
+using System.Reflection;
+using System.Windows;
+
+namespace MarkerDatabase
+{
+    /// <summary>
+    /// Interaction logic for PageStart.xaml
+    /// </summary>
+    public partial class PageStart : Page
+    {
+        #region Vytvorenie stranky
+
+        public PageStart()
+        {
+            InitializeComponent();
+            string pom = "version ";
+            pom += Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            tbVerzia.Text = pom;
+        }
+
+        #endregion
+    }
+
+
+}
