@@ -1,5 +1,4 @@
 using MarkerDatabase.Models;
-using MarkerDatabase.Services;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -225,7 +224,7 @@ namespace MarkerDatabase
               }
               App.VmMarkeryL.mamTrasu = false;
               App.VmTrasyL.LoadDataLocal();
-              App.VmMarkeryL.LoadDataLocal();
+              App.VmMarkeryL.LoadDataLocal(0);
               MessageBox.Show("Save markers compete.");
               TrasaLocal2 tlnew2 = App.VmTrasyL.lTrasyL.FirstOrDefault(t => t.localid == targetLine.localid);
               //expand project in project/line window

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Data;
-using MarkerDatabase.LangResources;
 using MarkerDatabase.Models;
 
 namespace MarkerDatabase.Converters

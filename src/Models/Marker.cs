@@ -307,8 +307,8 @@ namespace MarkerDatabase.Models
             gpslong = km.gpslong;
             // Runs after the plain copy so that numeric coordinates, when present, overwrite the
             // copied strings.
-            if (km.gpslong.HasValue) gpsdlzka = Converters.MDBFunctions.DajSMdes(km.gpslong.Value);
-            if (km.gpslat.HasValue) gpssirka = Converters.MDBFunctions.DajSMdes(km.gpslat.Value);
+            if (km.gpslong.HasValue) gpsdlzka = Converters.MDBFunctions.DajSMdes((double)km.gpslong.Value);
+            if (km.gpslat.HasValue) gpssirka = Converters.MDBFunctions.DajSMdes((double)km.gpslat.Value);
         }
         /// <summary>
         /// Copy of a local marker. msel, subcount and chybaSML are not carried over, and the

@@ -1,4 +1,3 @@
-using MarkerDatabase.Providers;
 using System;
 using System.Collections.ObjectModel;
 

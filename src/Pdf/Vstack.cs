@@ -81,8 +81,8 @@ namespace MarkerDatabase.Pdf
         public Vstack()
         {
             options = new XPdfFontOptions(PdfFontEncoding.Unicode, PdfFontEmbedding.Default);
-            font = new XFont("Verdana", 4, XFontStyle.Regular, options);
-            fontB = new XFont("Verdana", 4, XFontStyle.Bold, options);
+            font = new XFont("Verdana", 4, XFontStyleEx.Regular, options);
+            fontB = new XFont("Verdana", 4, XFontStyleEx.Bold, options);
             format = new XStringFormat();
             format.Alignment = XStringAlignment.Near;
             format.LineAlignment = XLineAlignment.Center;

@@ -63,8 +63,8 @@ namespace MarkerDatabase.ViewModels
                 gfx.DrawRectangle(pen1, rect);
 
                 XPdfFontOptions op = new XPdfFontOptions(PdfFontEncoding.Unicode, PdfFontEmbedding.Always);
-                XFont font = new XFont("Verdana", 4, XFontStyle.Regular, op);
-                XFont fontB = new XFont("Verdana", 4, XFontStyle.Bold, op);
+                XFont font = new XFont("Verdana", 4, XFontStyleEx.Regular, op);
+                XFont fontB = new XFont("Verdana", 4, XFontStyleEx.Bold, op);
                 XStringFormat format = new XStringFormat();
                 format.Alignment = XStringAlignment.Near;
                 format.LineAlignment = XLineAlignment.Center;
@@ -85,8 +85,8 @@ namespace MarkerDatabase.ViewModels
                 gfx.DrawImage(image, xpos, ypos, wx, hy);
                 image.Dispose();
 
-                XFont head1 = new XFont("Verdana", 6, XFontStyle.Regular, op);
-                XFont head2 = new XFont("Verdana", 4, XFontStyle.Regular, op);
+                XFont head1 = new XFont("Verdana", 6, XFontStyleEx.Regular, op);
+                XFont head2 = new XFont("Verdana", 4, XFontStyleEx.Regular, op);
 
                 rect = new XRect(90, 12, 20, 6); gfx.DrawString("line : ", font, XBrushes.Black, rect, format);
                 rect = new XRect(90, 20, 20, 6); gfx.DrawString("desc.: ", font, XBrushes.Black, rect, format);
