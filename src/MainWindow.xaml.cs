@@ -222,6 +222,9 @@ namespace MarkerDatabase
               App.VmParametre.SaveParams();
             else
               App.VmParametre.ClearParams();
+            // The local lines belong to the signed-in user, so they are loaded only now.
+            App.VmTrasyL.LoadDataLocal();
+            if (App.pLinesL != null) App.pLinesL.RefreshList();
           }
           if (ww.End)
           {

@@ -27,6 +27,7 @@ namespace MarkerDatabase
       this.DataContext = App.VmTrasyC;
 
       trvProjects.ItemsSource = App.VmTrasyC.lProjekty3;
+      trvProjects.MouseDoubleClick += treView_MouseDoubleClick;
       trvProjects.SelectedItemChanged += TrvProjects_SelectedItemChanged;
     }
 
@@ -119,12 +120,18 @@ namespace MarkerDatabase
         var polozka = App.VmTrasyC.lTrasyC.FirstOrDefault(t => t.tracename.ToUpper().Contains(hladaj.ToUpper()) || t.description.ToUpper().Contains(hladaj.ToUpper()));
         if (polozka != null)
         {
-          // ContainerFromItem gives null when the item has no generated container at the tree's
-          // top level; then nothing is selected.
-          var ui = trvProjects.ItemContainerGenerator.ContainerFromItem(polozka) as TreeViewItem;
-          if (ui != null)
+          // The top level holds the projects, so the line's container is looked up in its
+          // project's item, expanded first so that the line's container exists.
+          var uiP = trvProjects.ItemContainerGenerator.ContainerFromItem(App.VmTrasyC.lProjekty3.FirstOrDefault(p => p.trasy.Contains(polozka))) as TreeViewItem;
+          if (uiP != null)
           {
-            ui.IsSelected = true;
+            uiP.IsExpanded = true;
+            uiP.UpdateLayout();
+            var ui = uiP.ItemContainerGenerator.ContainerFromItem(polozka) as TreeViewItem;
+            if (ui != null)
+            {
+              ui.IsSelected = true;
+            }
           }
         }
       }
@@ -194,7 +201,7 @@ namespace MarkerDatabase
               LocalData.DeleteSubory(ml.muid);
             }
 
-            App.pMapa.PrekresliTrasu(tlnew, tlnew.mapBackground);
+            if (App.pMapa != null) App.pMapa.PrekresliTrasu(tlnew, tlnew.mapBackground);
             LocalData.DeleteMarkers(tpom);
           }
           else

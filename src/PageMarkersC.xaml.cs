@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -41,12 +42,29 @@ namespace MarkerDatabase
             }
         }
 
+        /// <summary>
+        /// Shows the cloud files of the double-clicked marker in the centre frame.
+        /// </summary>
         private void dgVO_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            MarkerCloud mc = dgVO.SelectedItem as MarkerCloud;
+            if (mc != null)
+            {
+                App.VmSuboryC.prepoj = "MARKER";
+                App.VmSuboryC.prepojid = mc.muid;
+                App.VmSuboryC.LoadDataCloud();
+                App.mWindow.contentFrame.NavigationService.Navigate(new Uri("PageSuboryC.xaml", UriKind.Relative));
+            }
         }
 
+        /// <summary>
+        /// In the upper frame, where the line double-click opened this page, goes back to the cloud
+        /// lines.
+        /// </summary>
         private void bBack2CL_Click(object sender, RoutedEventArgs e)
         {
+            if (NavigationService.CanGoBack)
+                NavigationService.GoBack();
         }
 
         private async void bKoppirujC2L_Click(object sender, RoutedEventArgs e)

@@ -184,10 +184,10 @@ namespace MarkerDatabase
                                         // 8.
                                         foreach (MarkerLocal ml3 in App.VmMarkeryL.lMarkeryL.Where(m3 => m3.rn >= ml2.rn))
                                         {
-                                            // The edited marker is skipped by id. Its list object
-                                            // still holds the pre-edit values, and saving it here
-                                            // would overwrite the edit just stored.
-                                            if (ml3.id != ml.id)
+                                            // The edited marker is skipped by localid. Its list
+                                            // object still holds the pre-edit values, and saving it
+                                            // here would overwrite the edit just stored.
+                                            if (ml3.localid != ml.localid)
                                             {
                                                 ml3.rn++;
                                                 LocalData.UpdateMarker(ml3);
@@ -422,7 +422,7 @@ namespace MarkerDatabase
                                     row += Tools.VratGps(mr.gpsdlzka).ToString().Replace(",", ".") + ",";
                                     row += Tools.VratGps(mr.gpssirka).ToString().Replace(",", ".") + ",";
                                     row += mr.advancedtext + ",";
-                                    row += mr.depth2;
+                                    row += mr.depth.ToString().Replace(",", ".");
 
                                     writer.WriteLine(row);
                                 }
@@ -453,7 +453,7 @@ namespace MarkerDatabase
                                     row += Tools.VratGps(mr.gpsdlzka).ToString().Replace(",", ".") + ";";
                                     row += Tools.VratGps(mr.gpssirka).ToString().Replace(",", ".") + ";";
                                     row += mr.advancedtext + ";";
-                                    row += mr.depth2;
+                                    row += mr.depth.ToString().Replace(",", ".");
 
                                     writer.WriteLine(row);
                                 }

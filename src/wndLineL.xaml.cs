@@ -43,7 +43,7 @@ namespace MarkerDatabase
         private bool Test()
         {
             string sT = "";
-            if (string.IsNullOrEmpty(pVM.aktProj.name)) sT = sT + "\nProject name is required";
+            if (string.IsNullOrEmpty(pVM.aktProj?.name)) sT = sT + "\nProject name is required";
             if (string.IsNullOrEmpty(pVM.aktLL.tracename)) sT = sT + "\nLine name is required";
             if (string.IsNullOrEmpty(pVM.aktLL.description)) sT = sT + "\nLine description is required.";
 
@@ -59,7 +59,7 @@ namespace MarkerDatabase
                 {
                     sT = sT + "Line name already exists in cloud database.";
                 }
-                if (pVM.aktProj.puid == Guid.Empty)
+                if (pVM.aktProj?.puid == Guid.Empty)
                 {
                     int iPocet = pvm.ListProjects.Count(pp => pp.name == pVM.aktProj.name && pp.puid != Guid.Empty);
                     if (iPocet > 0)

@@ -72,9 +72,9 @@ namespace MarkerDatabase.Models
                 else if (value == "W") value = "-";
                 if(value != "+")
                   if(value != "-") value = "+";
-                // Each part setter rebuilds the whole string from the other parts' getters. On an
-                // empty field those getters return their defaults, so setting any one part fills
-                // all the others.
+                // Each part setter rebuilds the whole string from the sign and the other parts'
+                // getters. On an empty field those getters return their defaults, so setting any
+                // one part fills all the others.
                 gpsdlzka = value + gpsds + gpsdm + gpsdt;
             }
         }
@@ -93,7 +93,7 @@ namespace MarkerDatabase.Models
                 // PadLeft never shortens, so more than 3 digits would shift the minute and
                 // fraction slots; callers must keep to the width.
                 value = value.PadLeft(3, '0');
-                gpsdlzka = gpsdz + value + gpsdm + gpsdt;
+                gpsdlzka = (gpsdz == "W" ? "-" : "+") + value + gpsdm + gpsdt;
             }
         }
         public string gpsdm
@@ -109,7 +109,7 @@ namespace MarkerDatabase.Models
             {
                 if (string.IsNullOrEmpty(value)) value = "00";
                 value = value.PadLeft(2, '0');
-                gpsdlzka = gpsdz + gpsds + value + gpsdt;
+                gpsdlzka = (gpsdz == "W" ? "-" : "+") + gpsds + value + gpsdt;
             }
         }
         public string gpsdt
@@ -125,7 +125,7 @@ namespace MarkerDatabase.Models
             {
                 if (string.IsNullOrEmpty(value)) value = "0000";
                 value = value.PadLeft(4, '0');
-                gpsdlzka = gpsdz + gpsds + gpsdm + value;
+                gpsdlzka = (gpsdz == "W" ? "-" : "+") + gpsds + gpsdm + value;
             }
         }
         /// <summary>
@@ -185,7 +185,7 @@ namespace MarkerDatabase.Models
             {
                 if (string.IsNullOrEmpty(value)) value = "000";
                 value = value.PadLeft(3, '0');
-                gpssirka = gpssz + value + gpssm + gpsst;
+                gpssirka = (gpssz == "S" ? "-" : "+") + value + gpssm + gpsst;
             }
         }
         public string gpssm
@@ -201,7 +201,7 @@ namespace MarkerDatabase.Models
             {
                 if (string.IsNullOrEmpty(value)) value = "00";
                 value = value.PadLeft(2, '0');
-                gpssirka = gpssz + gpsss + value + gpsst;
+                gpssirka = (gpssz == "S" ? "-" : "+") + gpsss + value + gpsst;
             }
         }
         public string gpsst
@@ -217,7 +217,7 @@ namespace MarkerDatabase.Models
             {
                 if (string.IsNullOrEmpty(value)) value = "0000";
                 value = value.PadLeft(4, '0');
-                gpssirka = gpssz + gpsss + gpssm + value;
+                gpssirka = (gpssz == "S" ? "-" : "+") + gpsss + gpssm + value;
             }
         }
 
