@@ -9,7 +9,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using System.Windows.Shapes;
 
 namespace Microsoft.Maps.MapControl.WPF
 {
@@ -66,19 +65,31 @@ namespace Microsoft.Maps.MapControl.WPF
         public PositionOrigin PositionOrigin { get; set; }
     }
 
-    public class MapPolyline : Shape
+    public class MapPolyline : FrameworkElement
     {
+        private Brush stroke;
         private Geometry geometry = Geometry.Empty;
 
         public LocationCollection Locations { get; set; }
 
-        protected override Geometry DefiningGeometry => geometry;
+        public Brush Stroke
+        {
+            get { return stroke; }
+            set { stroke = value; InvalidateVisual(); }
+        }
+
+        public double StrokeThickness { get; set; }
 
         internal void SetPoints(IEnumerable<Point> points)
         {
             List<Point> list = points.ToList();
             geometry = list.Count < 2 ? Geometry.Empty : new PathGeometry(new[] { new PathFigure(list[0], new[] { new PolyLineSegment(list.Skip(1), true) }, false) });
             InvalidateVisual();
+        }
+
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            drawingContext.DrawGeometry(null, new Pen(stroke, StrokeThickness), geometry);
         }
     }
 
