@@ -52,7 +52,10 @@ RouteGroupBuilder api = app.MapGroup("/api").AddEndpointFilter(async (context, n
         catch (FormatException) { pair = ""; }
         int colon = pair.IndexOf(':');
         if (colon > 0)
-            account = accounts.FirstOrDefault(u => (Eq(u.username, pair.Substring(0, colon)) || Eq(u.email, pair.Substring(0, colon))) && u.password == pair.Substring(colon + 1));
+        {
+            string name = pair.Substring(0, colon), password = pair.Substring(colon + 1);
+            account = accounts.FirstOrDefault(u => (Eq(u.username, name) || Eq(u.email, name)) && u.password == password);
+        }
     }
     if (account == null)
         return Fail(401, "Bad user name or password.");

@@ -123,17 +123,6 @@ namespace Microsoft.Maps.MapControl.WPF
             Children.Clear();
         }
 
-        /// <summary>
-        /// Position of a location on the panel, in pixels, with Center in the middle.
-        /// </summary>
-        private Point Project(Location l, Size size)
-        {
-            double world = 256 * Math.Pow(2, zoomLevel);
-            Point p = World(l, world);
-            Point c = World(center, world);
-            return new Point(p.X - c.X + size.Width / 2, p.Y - c.Y + size.Height / 2);
-        }
-
         private static Point World(Location l, double world)
         {
             double sin = Math.Sin(Math.Max(-85.0511, Math.Min(85.0511, l.Latitude)) * Math.PI / 180);
@@ -149,17 +138,26 @@ namespace Microsoft.Maps.MapControl.WPF
 
         protected override Size ArrangeOverride(Size finalSize)
         {
+            // Position of a location on the panel, in pixels, with Center in the middle.
+            double world = 256 * Math.Pow(2, zoomLevel);
+            Point c = World(center, world);
+            Point Project(Location l)
+            {
+                Point p = World(l, world);
+                return new Point(p.X - c.X + finalSize.Width / 2, p.Y - c.Y + finalSize.Height / 2);
+            }
+
             foreach (UIElement child in Children)
             {
                 if (child is Pushpin pin && pin.Location != null)
                 {
-                    Point p = Project(pin.Location, finalSize);
+                    Point p = Project(pin.Location);
                     child.Arrange(new Rect(new Point(p.X, p.Y - child.DesiredSize.Height), child.DesiredSize));
                 }
                 else
                 {
                     if (child is MapPolyline line && line.Locations != null)
-                        line.SetPoints(line.Locations.Select(l => Project(l, finalSize)));
+                        line.SetPoints(line.Locations.Select(Project));
                     child.Arrange(new Rect(finalSize));
                 }
             }
