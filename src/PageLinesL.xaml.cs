@@ -601,6 +601,11 @@ namespace MarkerDatabase
                 if (t != null)
                 {
                     App.VmTrasyL.ZmenTrasu(t);
+                    // The tree selects the found line too, so the buttons that act on
+                    // SelectedItem work on it.
+                    Project p = App.VmTrasyL.lProjekty.FirstOrDefault(p => p.puid == t.puid);
+                    if (p != null) p.IsExpanded = true;
+                    t.IsSelected = true;
                 }
             }
         }

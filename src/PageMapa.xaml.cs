@@ -403,8 +403,8 @@ namespace MarkerDatabase
             showLine = chLine.IsChecked.Value;
             showDesctiption = chDescription.IsChecked.Value;
             // Only the current route is redrawn. Other routes keep their old display until
-            // ShowMarkers runs.
-            App.pMapa.PrekresliTrasu(App.VmTrasyL.cTrasaL, App.VmTrasyL.cTrasaL.mapBackground);
+            // ShowMarkers runs. With no current route there is nothing to redraw.
+            if (App.VmTrasyL.cTrasaL != null) App.pMapa.PrekresliTrasu(App.VmTrasyL.cTrasaL, App.VmTrasyL.cTrasaL.mapBackground);
         }
         private void bSaveFile_Click(object sender, RoutedEventArgs e)
         {

@@ -247,9 +247,9 @@ namespace MarkerDatabase.ViewModels
                     }
                     tl2.mapColor = tl.mapColor;
                     Color? c = tl2.mapColor;
-                    // Transparent marks a route hidden on the map. A null mapColor is not equal to
-                    // Transparent, so such a route is shown.
-                    if (c == Colors.Transparent)
+                    // Transparent or no colour marks a route hidden on the map; it gets a colour
+                    // when it is shown.
+                    if (c == null || c == Colors.Transparent)
                         tl2.showMap = false;
                     else
                         tl2.showMap = true;
