@@ -163,6 +163,10 @@ namespace MarkerDatabase
     {
       if (bLavy2M)
       {
+        // The centre frame may hold the SML page, whose unsaved markers are offered for saving
+        // first, as in the other navigation methods.
+        if (contentFrame.CurrentSource.ToString() == "PageMarkersSML.xaml" && !App.smlPage.TestUnload())
+          return;
         bLavy2M = false;
         contentFrame.NavigationService.Navigate(new Uri("PageMarkersL.xaml", UriKind.Relative));
         contentFrameLavy2.NavigationService.Navigate(new Uri("PageStart.xaml", UriKind.Relative));
@@ -230,12 +234,13 @@ namespace MarkerDatabase
           {
             pom = true;
             System.Windows.Application.Current.Shutdown();
+            return;
           }
         }
         #endregion
 
         #region CDM
-        if (!pom)
+        if (pom)
         {
           string comfile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CDM212364_Setup.ok");
           if (!File.Exists(comfile))

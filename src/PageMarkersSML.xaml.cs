@@ -261,9 +261,9 @@ namespace MarkerDatabase
         // code.
         dgVO.Items.Refresh();
       }
-      catch (Exception)
+      catch (Exception ex)
       {
-
+        MessageBox.Show("Error: " + ex.Message);
       }
     }
 
@@ -278,9 +278,9 @@ namespace MarkerDatabase
         }
         dgVO.Items.Refresh();
       }
-      catch (Exception)
+      catch (Exception ex)
       {
-
+        MessageBox.Show("Error: " + ex.Message);
       }
     }
 
@@ -333,15 +333,15 @@ namespace MarkerDatabase
           {
             // kontrola, ci je rownumber uz pouzite v trase
             m.rn = wnd1.pVM.aktML.rn;
-            MarkerLocal ml2 = App.VmMarkerySML.lMarkeryL.FirstOrDefault(m2 => m2.rownumber == wnd1.pVM.aktML.rownumber);
+            MarkerLocal ml2 = App.VmMarkerySML.lMarkeryL.FirstOrDefault(m2 => m2 != m && m2.rownumber == wnd1.pVM.aktML.rownumber);
             if (ml2 != null)
             {
               if (MessageBox.Show("Marker with rownumber " + ml2.rownumber + " already exists.\nShift (+1) all rownumbers >= " + ml2.rownumber + " ?", "Shift markers", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
               {
-                // The shift runs only when the user agrees; markers sharing the edited marker's
-                // markerid are not shifted.
+                // The shift runs only when the user agrees; only the edited marker itself is not
+                // shifted, so markers without an ID (all spaces) are shifted too.
                 foreach (var mt in App.VmMarkerySML.lMarkeryL.Where(m3 => m3.rn >= ml2.rn))
-                  if (mt.markerid != m.markerid) mt.rn++;
+                  if (mt != m) mt.rn++;
               }
             }
           }

@@ -136,7 +136,7 @@ namespace MarkerDatabase
 
         /// <summary>
         /// Runs on a secondary thread and reads only whole 256-byte blocks. It sends one ACK (6)
-        /// per call, or a NAK (21) if an exception occurs.
+        /// per call, or a NAK (21) if an exception occurs while the port is open.
         /// </summary>
         private void com_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
@@ -168,6 +168,8 @@ namespace MarkerDatabase
             }
             catch (Exception)
             {
+                // Cancel closed the port under the handler; there is nothing to answer.
+                if (!com.IsOpen) return;
                 // The offset does not move when Read throws, so the resent block lands in the same
                 // place.
                 com.DiscardInBuffer();
@@ -195,8 +197,9 @@ namespace MarkerDatabase
                 this.Dispatcher.BeginInvoke(new SetTextDeleg(showStatus), tmpDataLength.ToString());
 
                 this.Dispatcher.BeginInvoke(new SetTextDeleg(showStatus), "Processing data ...");
-                // Parsing runs here on the serial thread, before ReadComplete is queued.
-                SpracujData();
+                // Parsing runs here on the serial thread, before ReadComplete is queued, which
+                // reports success only when it parsed.
+                readOK = SpracujData();
                 this.Dispatcher.BeginInvoke(new ReadComleteDeleg(ReadComplete));
             }
         }
@@ -217,8 +220,12 @@ namespace MarkerDatabase
             bCancel.IsEnabled = false;
             cbComPorts.IsEnabled = true;
             progresbar1.Value = 0;
+            if (!readOK)
+            {
+                lblStatus.Text = "error in data processing";
+                return;
+            }
             lblStatus.Text = "Read data completed.";
-            readOK = true;
             MessageBox.Show("Read data completed.");
             this.Close();
         }

@@ -211,6 +211,8 @@ namespace MarkerDatabase
             }
             catch (Exception)
             {
+                // A closed port means Cancel stopped the transfer and already said so.
+                if (com.IsOpen) this.Dispatcher.BeginInvoke(new SetTextDeleg(showStatus), "error in data transfer");
             }
         }
 
@@ -384,7 +386,7 @@ namespace MarkerDatabase
             // produces it. "-012345678" gives 16, 0x12, 0x34, 0x56, 0x78.
             if (!string.IsNullOrEmpty(ma.gpssirka))
             {
-                if (ma.gpssirka.Length > 8)
+                if (ma.gpssirka.Length > 9)
                 {
                     if (ma.gpssirka.Substring(0, 1) == "-") tmpByte[48] = 16;//0b10000
                     if (ma.gpssirka.Substring(2, 2) != "  ") tmpByte[49] = Convert.ToByte(ma.gpssirka.Substring(2, 2), 16);
@@ -402,7 +404,7 @@ namespace MarkerDatabase
 
             if (!string.IsNullOrEmpty(ma.gpsdlzka))
             {
-                if (ma.gpsdlzka.Length > 8)
+                if (ma.gpsdlzka.Length > 9)
                 {
                     // Byte 53 holds the sign as 16 and the second character (0 or 1) in the low
                     // bit. Any other prefix leaves 0. "+112345678" gives 1, 0x12, 0x34, 0x56,
