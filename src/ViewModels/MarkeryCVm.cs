@@ -105,8 +105,8 @@ namespace MarkerDatabase.ViewModels
             lMarkeryC = new ObservableCollection<MarkerCloud>(); ;
         }
         /// <summary>
-        /// Any failure, whether a missing login, an HTTP error or bad JSON, leaves an empty list
-        /// instead of the old one.
+        /// Any failure, whether a missing login, an HTTP error or bad JSON, is shown as a message
+        /// and leaves an empty list instead of the old one.
         /// </summary>
         public async void LoadDataCloud()
         {
@@ -117,8 +117,8 @@ namespace MarkerDatabase.ViewModels
             catch (Exception ee)
             {
                 lMarkeryC = new ObservableCollection<MarkerCloud>();
-
-
+                DataLoading = false;
+                System.Windows.MessageBox.Show("ERROR: " + ee.Message);
             }
         }
         // Load markers from web service

@@ -146,6 +146,7 @@ namespace MarkerDatabase.ViewModels
             catch (Exception)
             {
                 this.lSuboryC = new ObservableCollection<mySubor2Info>();
+                this.DataLoading = false;
             }
         }
 
@@ -164,6 +165,7 @@ namespace MarkerDatabase.ViewModels
             catch (Exception)
             {
                 ret = new List<mySubor2Info>();
+                this.DataLoading = false;
             }
             return ret;
         }
@@ -289,8 +291,8 @@ namespace MarkerDatabase.ViewModels
 
                 // A MemoryStream built over an array starts at position 0, so the whole file is
                 // copied.
-                ms1.CopyTo(fs1);
-                fs1.Close();
+                try { ms1.CopyTo(fs1); }
+                finally { fs1.Close(); }
 
                 ms1.Close();
 
@@ -301,6 +303,7 @@ namespace MarkerDatabase.ViewModels
                 // Errors accumulate one per line and are never cleared here. Each line is prefixed
                 // with the item's popis.
                 this.ErrorText = this.ErrorText + "\r\n" + item.popis + " - image - " + exc.Message;
+                this.DataLoading = false;
                 return "";
             }
         }
@@ -319,7 +322,7 @@ namespace MarkerDatabase.ViewModels
 
         /// <summary>
         /// Returns true only for a success status code. Missing credentials, a bad path, an HTTP
-        /// error or an exception all give false.
+        /// error or an exception all give false, and their reason is shown as a message.
         /// </summary>
         public async Task<bool> PostFileAsync(mySubor2Info item)
         {
@@ -349,8 +352,8 @@ namespace MarkerDatabase.ViewModels
                 {
                     System.IO.FileStream fs = System.IO.File.OpenRead(path);
                     System.IO.MemoryStream stream = new System.IO.MemoryStream();
-                    fs.CopyTo(stream);
-                    fs.Close();
+                    try { fs.CopyTo(stream); }
+                    finally { fs.Close(); }
                     byte[] fileData = stream.ToArray();
                     item.fileContent = Convert.ToBase64String(fileData);
                 }
@@ -386,6 +389,8 @@ namespace MarkerDatabase.ViewModels
                 errMessage = ex.Message;
             }
 
+            this.DataLoading = false;
+            if (!ret) System.Windows.MessageBox.Show("ERROR: " + item.fileName + " " + errMessage);
             return ret;
         }
     }

@@ -120,8 +120,7 @@ namespace MarkerDatabase.ViewModels
         }
         /// <summary>
         /// Loads routes first, then projects, then the markers of each route, and finally groups
-        /// the routes under their projects. Every path returns true, even after an exception, so
-        /// the result carries no success information.
+        /// the routes under their projects. Any exception is shown as a message and gives false.
         /// </summary>
         public async Task<bool> LoadDataCloud()
         {
@@ -150,9 +149,12 @@ namespace MarkerDatabase.ViewModels
                 }
                 DataLoading = false;
             }
-            catch (Exception)
+            catch (Exception esc)
             {
                 DataLoading = false;
+                App.VmMarkeryC.DataLoading = false;
+                MessageBox.Show("ERROR: " + esc.Message);
+                return false;
             }
             return true;
         }
@@ -271,19 +273,23 @@ namespace MarkerDatabase.ViewModels
                     Project proj = App.VmTrasyL.lProjekty.SingleOrDefault(p => p.puid == trasa.puid);
                     if (proj != null)
                     {
-                        var respP = client.PostAsJsonAsync(new Uri(App.server + "/api/projects"), proj).Result;
+                        var respP = await client.PostAsJsonAsync(new Uri(App.server + "/api/projects"), proj);
                         // Only 200 and 201 count as success for the project. Any other status is
                         // shown with the response body.
                         if (respP.StatusCode != HttpStatusCode.OK && respP.StatusCode != HttpStatusCode.Created)
                         {
                             String pom = await respP.Content.ReadAsStringAsync();
-                            object content = JsonConvert.DeserializeObject(pom);
+                            // A body that is not JSON, such as plain text or an HTML error page,
+                            // stays text, so the message is still shown.
+                            object content = pom;
+                            try { content = JsonConvert.DeserializeObject(pom); }
+                            catch (JsonException) { }
                             MessageBox.Show("ERROR: " + respP.StatusCode.ToString() + " " + pom);
                         }
                         
                     }
 
-                    var response = client.PostAsJsonAsync(new Uri(App.server + "/api/lines"), trasa).Result;
+                    var response = await client.PostAsJsonAsync(new Uri(App.server + "/api/lines"), trasa);
 
                     DataLoading = false;
                     if (response.IsSuccessStatusCode)
@@ -299,8 +305,8 @@ namespace MarkerDatabase.ViewModels
                         {
                             if (MessageBox.Show("Line already exists in Cloud database, overwrite it ?", "Marker locator", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                             {
-                                response = client.PutAsJsonAsync(new Uri(App.server +
-                                "/api/lines/" + trasa.tuid.ToString()), trasa).Result;
+                                response = await client.PutAsJsonAsync(new Uri(App.server +
+                                "/api/lines/" + trasa.tuid.ToString()), trasa);
                                 if (!response.IsSuccessStatusCode)
                                 {
                                     MessageBox.Show("ERROR: " + response.StatusCode.ToString() + " " + response.ReasonPhrase);
@@ -334,7 +340,7 @@ namespace MarkerDatabase.ViewModels
 
                     // All markers go in one request. If it fails, the route is already stored on
                     // the service without these markers.
-                    var respm = client.PostAsJsonAsync(new Uri(App.server + "/api/markers"), lmc).Result;
+                    var respm = await client.PostAsJsonAsync(new Uri(App.server + "/api/markers"), lmc);
                     DataLoading = false;
                     if (!respm.IsSuccessStatusCode)
                     {
@@ -349,6 +355,7 @@ namespace MarkerDatabase.ViewModels
             {
                 // Any exception, including the missing-credentials check, ends here as a message
                 // and a false result.
+                DataLoading = false;
                 MessageBox.Show("ERROR: " + esc.Message);
                 return false;
             }
