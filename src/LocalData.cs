@@ -1950,7 +1950,7 @@ namespace MarkerDatabase
 			try
 			{
 				// Errors are swallowed, so a failed ALTER never stops startup.
-				string sql = "alter table projects add column lastmodify datetime null";
+				string sql = "alter table projekt add column lastmodify datetime null";
 				using (SQLiteCommand command = connection.CreateCommand())
 				{
 					command.CommandText = sql;

@@ -271,11 +271,10 @@ namespace MarkerDatabase
             listProj.Add(pAdd);
             listProj.AddRange(LocalData.GetProjekty());
             // Cloud projects are added only if no entry has the same name. Matching is by name,
-            // not puid, so a name must occur at most once in the list because SingleOrDefault
-            // throws on duplicates.
+            // not puid, and local projects may share a name, so the first match counts.
             foreach (ProjectCloud pc in App.VmTrasyC.lProjektyC)
             {
-                Project pl = listProj.SingleOrDefault(p => p.name == pc.name);
+                Project pl = listProj.FirstOrDefault(p => p.name == pc.name);
                 if (pl == null)
                 {
                     pl = new Project(pc);
@@ -534,12 +533,13 @@ namespace MarkerDatabase
             TrasaLocal item = trvProjects.SelectedItem as TrasaLocal2;
             if (item != null)
             {
-                // The PDF and map image are named after the line and written to
-                // LocalApplicationData. Older copies are deleted first, so each print starts from
-                // new files.
+                // The PDF and map image are named after the line, with each character that a file
+                // name cannot hold replaced by "_", and written to LocalApplicationData. Older
+                // copies are deleted first, so each print starts from new files.
                 string exePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string fileName = item.tracename + ".pdf";
-                string fileMap = item.tracename + ".png";
+                string nazovSuboru = string.Join("_", item.tracename.Split(Path.GetInvalidFileNameChars()));
+                string fileName = nazovSuboru + ".pdf";
+                string fileMap = nazovSuboru + ".png";
                 string exeFile = Path.Combine(exePath, fileName);
                 string fileTemp = Path.Combine(exePath, fileMap);
 
@@ -695,8 +695,9 @@ namespace MarkerDatabase
 
         /// <summary>
         /// Draws from System.Drawing.KnownColor and redraws any colour whose alpha and RGB are all
-        /// 240 or more. For example, White (255,255,255,255) is rejected, so opaque near-white
-        /// lines that would be hard to see on the map are avoided.
+        /// 240 or more, or whose alpha is 0. For example, White (255,255,255,255) is rejected, so
+        /// opaque near-white lines that would be hard to see on the map are avoided, and so is
+        /// Transparent, which marks a hidden line.
         /// </summary>
         private Color GetRandomColor()
         {
@@ -705,7 +706,7 @@ namespace MarkerDatabase
             var valueArray = (System.Drawing.KnownColor[])Enum.GetValues(typeof(System.Drawing.KnownColor));
             System.Drawing.KnownColor randomColorName = valueArray[random.Next(valueArray.Length)];
             System.Drawing.Color randomColor = System.Drawing.Color.FromKnownColor(randomColorName);
-            while ((randomColor.A >= 240 && randomColor.R >= 240 && randomColor.G >= 240 && randomColor.B >= 240))
+            while ((randomColor.A >= 240 && randomColor.R >= 240 && randomColor.G >= 240 && randomColor.B >= 240) || randomColor.A == 0)
             {
                 randomColorName = valueArray[random.Next(valueArray.Length)];
                 randomColor = System.Drawing.Color.FromKnownColor(randomColorName);

@@ -466,9 +466,9 @@ namespace MarkerDatabase
                             File.WriteAllText(saveFile,
                             "<?xml version=\"1.0\" encoding=\"UTF-8\"?>"
                             + doc.InnerXml);
+                            MessageBox.Show("File save complete.", "MarkerDatabase", MessageBoxButton.OK, MessageBoxImage.Information);
                         }
                     }
-                    MessageBox.Show("File save complete.", "MarkerDatabase", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
             }
             catch (Exception ex)

@@ -395,6 +395,7 @@ namespace MarkerDatabase
                     if (!string.IsNullOrEmpty(sCesta))
                     {
                         // TXT output is comma-separated, while CSV output below uses semicolons.
+                        // A text field that holds the separator is quoted.
                         if (sCesta.ToUpper().EndsWith(".TXT"))
                         {
                             using (StreamWriter writer = new StreamWriter(sCesta))
@@ -415,13 +416,13 @@ namespace MarkerDatabase
                                     MarkerLocal mr = (MarkerLocal)item;
 
                                     row += mr.rownumber + ",";
-                                    row += mr.markerid + ",";
-                                    row += mr.markerdesc + ",";
+                                    row += Tools.ConvertS2csv(mr.markerid, ',') + ",";
+                                    row += Tools.ConvertS2csv(mr.markerdesc, ',') + ",";
                                     // Any decimal comma is replaced with a dot so coordinates read
                                     // the same under any culture.
                                     row += Tools.VratGps(mr.gpsdlzka).ToString().Replace(",", ".") + ",";
                                     row += Tools.VratGps(mr.gpssirka).ToString().Replace(",", ".") + ",";
-                                    row += mr.advancedtext + ",";
+                                    row += Tools.ConvertS2csv(mr.advancedtext, ',') + ",";
                                     row += mr.depth.ToString().Replace(",", ".");
 
                                     writer.WriteLine(row);
@@ -448,11 +449,11 @@ namespace MarkerDatabase
                                     MarkerLocal mr = (MarkerLocal)item;
 
                                     row += mr.rownumber + ";";
-                                    row += mr.markerid + ";";
-                                    row += mr.markerdesc + ";";
+                                    row += Tools.ConvertS2csv(mr.markerid, ';') + ";";
+                                    row += Tools.ConvertS2csv(mr.markerdesc, ';') + ";";
                                     row += Tools.VratGps(mr.gpsdlzka).ToString().Replace(",", ".") + ";";
                                     row += Tools.VratGps(mr.gpssirka).ToString().Replace(",", ".") + ";";
-                                    row += mr.advancedtext + ";";
+                                    row += Tools.ConvertS2csv(mr.advancedtext, ';') + ";";
                                     row += mr.depth.ToString().Replace(",", ".");
 
                                     writer.WriteLine(row);

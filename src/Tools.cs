@@ -193,6 +193,17 @@ namespace MarkerDatabase
             return sVys;
         }
 
+        /// <summary>
+        /// One field of an exported row. Text holding the separator, a quote or a line break is
+        /// put in quotes with its quotes doubled, so it stays one column: "a,b" gives "\"a,b\"".
+        /// </summary>
+        public static string ConvertS2csv(string vstup, char oddelovac)
+        {
+            if (string.IsNullOrEmpty(vstup) || vstup.IndexOfAny(new char[] { oddelovac, '"', '\r', '\n' }) < 0)
+                return vstup;
+            return "\"" + vstup.Replace("\"", "\"\"") + "\"";
+        }
+
     }
 
 

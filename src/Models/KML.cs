@@ -24,11 +24,11 @@ namespace MarkerDatabase.Models
         public Placemark() { }
     
         /// <summary>
-        /// Falls back to rownumber when the trimmed markerid is empty.
+        /// Falls back to rownumber when the trimmed markerid is empty or missing.
         /// </summary>
         public Placemark(MarkerLocal m)
         {
-            this.name = m.markerid.Trim();
+            this.name = (m.markerid ?? "").Trim();
             if (string.IsNullOrEmpty(this.name))
                 this.name = m.rownumber;
             this.description = m.markerdesc;

@@ -164,6 +164,8 @@ namespace MarkerDatabase.Models
             tuid = km.tuid;
             puid = km.puid;
             localid = km.localid;
+            localowner = km.localowner;
+            subcount = km.subcount;
 
             tracename = km.tracename;
             description = km.description;

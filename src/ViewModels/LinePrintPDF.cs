@@ -153,7 +153,7 @@ namespace MarkerDatabase.ViewModels
                             imgW2 = (int)(220 * rration);
 
                         }
-                        gfx.DrawImage(mapimage, 10, XZ, imgW2, imgH2);
+                        gfx.DrawImage(mapimage, 10, XZ + 12, imgW2, imgH2);
                         XZ += 190;
                         mapimage.Dispose();
                     }

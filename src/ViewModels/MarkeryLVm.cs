@@ -231,6 +231,7 @@ namespace MarkerDatabase.ViewModels
 
             // Load_TL contains no await, so this query runs synchronously on the caller's thread.
             lMarkeryL = new ObservableCollection<MarkerLocal>(LocalData.GetMarkery(trasaid));
+            DataLoading = false;
             return true;
         }
 

@@ -181,7 +181,10 @@ namespace MarkerDatabase.ViewModels
 
             DataLoading = true;
 
-            return new ObservableCollection<Subor>(LocalData.GetSubory(prepojid.ToString()));
+            ObservableCollection<Subor> ret = new ObservableCollection<Subor>(LocalData.GetSubory(prepojid.ToString()));
+            DataLoading = false;
+            IsDataLoaded = true;
+            return ret;
 
         }
 

@@ -42,6 +42,8 @@ namespace MarkerDatabase.ViewModels
                 {
                     _vsetkyPolozky = value;
                     NotifyPropertyChanged("VsetkyPolozky");
+                    // VsetkyPolozkyV is computed from VsetkyPolozky, so it is notified as well.
+                    NotifyPropertyChanged("VsetkyPolozkyV");
                 }
             }
         }

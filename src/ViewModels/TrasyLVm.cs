@@ -169,7 +169,7 @@ namespace MarkerDatabase.ViewModels
             else
             {
                 this.cTrasaL = null;
-                this.mamTrasu = true;
+                this.mamTrasu = false;
 
                 App.VmMarkeryL.mamTrasu = false;
                 App.VmMarkeryL.nazovTrasy = "";
@@ -272,6 +272,7 @@ namespace MarkerDatabase.ViewModels
             {
                 MessageBox.Show(exc.Message);
             }
+            DataLoading = false;
             return true;
         }
     }

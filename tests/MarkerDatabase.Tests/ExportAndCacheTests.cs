@@ -19,6 +19,7 @@ namespace MarkerDatabase.Tests
                 Assert.Equal("0003", p.name);
                 Assert.Equal("17.5,48.25,0", p.Point.coordinates);
                 Assert.Equal("AB12", new Placemark(new MarkerLocal { markerid = "AB12 ", rownumber = "0003" }).name);
+                Assert.Equal("0004", new Placemark(new MarkerLocal { rownumber = "0004" }).name);
             }
             finally
             {
