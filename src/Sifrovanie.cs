@@ -7,7 +7,7 @@ namespace MarkerDatabase
 {
     internal static class Sifrovanie
     {
-        static private byte[] cocapotem = new byte[32] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+        static private byte[] kluc = new byte[32] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
         public static ZasifrovanyText ZasifrujAES(String hodnota)
         {
             ZasifrovanyText rp = new ZasifrovanyText();
@@ -20,7 +20,7 @@ namespace MarkerDatabase
 
             myAes = Aes.Create();
             myAes.GenerateIV();
-            myAes.Key = cocapotem;
+            myAes.Key = kluc;
             
             encryptor = myAes.CreateEncryptor();
 
@@ -38,7 +38,7 @@ namespace MarkerDatabase
             MemoryStream decrypted = new MemoryStream();
             myAes = Aes.Create();
 
-            decryptor = myAes.CreateDecryptor(cocapotem, ct.vektor);
+            decryptor = myAes.CreateDecryptor(kluc, ct.vektor);
 
             using (CryptoStream decStream = new CryptoStream(decrypted, decryptor, CryptoStreamMode.Write))
             {

@@ -152,14 +152,14 @@ namespace MarkerDatabase
                 {
                     string sStupne = gps.Substring(1, 3);
                     string sMinuty = gps.Substring(4, 2);
-                    string sSekundy = gps.Substring(6, 4);
+                    string sZlomky = gps.Substring(6, 4);
 
                     decimal nStupne = Convert.ToDecimal(sStupne);
                     decimal nMinuty = Convert.ToDecimal(sMinuty);
-                    decimal nSekundy = Convert.ToDecimal(sSekundy);
+                    decimal nZlomky = Convert.ToDecimal(sZlomky);
                     minuty = 0;
                     minuty = nMinuty;
-                    minuty += (nSekundy / 10000);
+                    minuty += (nZlomky / 10000);
                     minuty /= 60;
                     minuty = Math.Round(minuty, 5);
                     stupne = nStupne + minuty;
@@ -187,9 +187,9 @@ namespace MarkerDatabase
             double minuty = 60 * (gps - stupne);
             int iMinuty = (int)Math.Floor(minuty);
             sVys += iMinuty.ToString("00");
-            double sekundy = (minuty - iMinuty) * 10000;
-            int iSekundy = (int)Math.Floor(sekundy);
-            sVys += iSekundy.ToString("0000");
+            double zlomky = (minuty - iMinuty) * 10000;
+            int iZlomky = (int)Math.Floor(zlomky);
+            sVys += iZlomky.ToString("0000");
             return sVys;
         }
 

@@ -138,19 +138,19 @@ namespace MarkerDatabase.ViewModels
 
                         // The height/width ratio scales the image to the 190 mm width. For
                         // example, 1000x500 px gives 190 x 95 mm.
-                        double ration = Convert.ToDouble(mapimage.PixelHeight) / Convert.ToDouble(mapimage.PixelWidth); // correction for vertical or horizontal pictures
+                        double ratioHW = Convert.ToDouble(mapimage.PixelHeight) / Convert.ToDouble(mapimage.PixelWidth); // correction for vertical or horizontal pictures
 
-                        double rration = Convert.ToDouble(mapimage.PixelWidth) / Convert.ToDouble(mapimage.PixelHeight); // correction for vertical or horizontal pictures
+                        double ratioWH = Convert.ToDouble(mapimage.PixelWidth) / Convert.ToDouble(mapimage.PixelHeight); // correction for vertical or horizontal pictures
 
                         int imgW2 = 190;
-                        int imgH2 = (int)(190 * ration);
+                        int imgH2 = (int)(190 * ratioHW);
 
                         // Tall images are capped at 220 mm height and the width is rescaled. For
                         // example, 500x1000 px gives 380 mm, which is capped to 220 x 110 mm.
                         if (imgH2 > 220)
                         {
                             imgH2 = 220;
-                            imgW2 = (int)(220 * rration);
+                            imgW2 = (int)(220 * ratioWH);
 
                         }
                         gfx.DrawImage(mapimage, 10, XZ + 12, imgW2, imgH2);

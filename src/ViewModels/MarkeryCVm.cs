@@ -122,7 +122,7 @@ namespace MarkerDatabase.ViewModels
             }
         }
         // Load markers from web service
-        public async Task<ObservableCollection<MarkerCloud>> Load_TC(Guid traceName)
+        public async Task<ObservableCollection<MarkerCloud>> Load_TC(Guid tuidTrasy)
         {
             bool nacital = false;
             string errMessage = "";
@@ -150,7 +150,7 @@ namespace MarkerDatabase.ViewModels
 
                 // The Guid is formatted in its default form, 32 hex digits with hyphens, as the
                 // last path segment.
-                var response = await http.GetAsync(new Uri(App.server + "/api/markers/" + traceName));
+                var response = await http.GetAsync(new Uri(App.server + "/api/markers/" + tuidTrasy));
 
                 if (response.IsSuccessStatusCode)
                 {

@@ -157,15 +157,15 @@ namespace MarkerDatabase.ViewModels
             }
         }
 
-        private bool _namTrasu;
+        private bool _mamTrasu;
         public bool mamTrasu
         {
-            get { return _namTrasu; }
+            get { return _mamTrasu; }
             set
             {
-                if (value != _namTrasu)
+                if (value != _mamTrasu)
                 {
-                    _namTrasu = value;
+                    _mamTrasu = value;
                     NotifyPropertyChanged("mamTrasu");
                     // btnBackground is computed from mamTrasu, so both are notified together.
                     NotifyPropertyChanged("btnBackground");

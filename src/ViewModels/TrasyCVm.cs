@@ -266,7 +266,7 @@ namespace MarkerDatabase.ViewModels
                     client.DefaultRequestHeaders.Authorization = ahv;
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
-                    Uri gizmoUri = null;
+                    Uri trasaUri = null;
 
                     // SingleOrDefault throws when more than one local project has this puid. The
                     // catch below shows that exception as a message.
@@ -294,7 +294,7 @@ namespace MarkerDatabase.ViewModels
                     DataLoading = false;
                     if (response.IsSuccessStatusCode)
                     {
-                        gizmoUri = response.Headers.Location;
+                        trasaUri = response.Headers.Location;
                     }
                     else
                     {

@@ -91,18 +91,18 @@ namespace MarkerDatabase.ViewModels
             }
         }
 
-        bool _namTrasu;
+        bool _mamTrasu;
         public bool mamTrasu
         {
             get
             {
-                return _namTrasu;
+                return _mamTrasu;
             }
             set
             {
-                if (value != _namTrasu)
+                if (value != _mamTrasu)
                 {
-                    _namTrasu = value;
+                    _mamTrasu = value;
                     NotifyPropertyChanged("mamTrasu");
                     // btnBackground is computed from mamTrasu, so it is notified as well.
                     NotifyPropertyChanged("btnBackground");
