@@ -58,7 +58,7 @@ namespace MarkerDatabase
       FrameworkElement fe = e.OriginalSource as FrameworkElement;
       if (fe != null)
       {
-        TreeViewItem treeViewItem = GetSelectedItem((FrameworkElement)e.OriginalSource, trvProjects);
+        TreeViewItem treeViewItem = GetSelectedItem(fe, trvProjects);
         TrasaCloud2 trasa = treeViewItem?.DataContext as TrasaCloud2;
         if (trasa != null)
         {
@@ -222,7 +222,7 @@ namespace MarkerDatabase
             prNew.name = App.VmTrasyC.cTrasaC.pname;
             prNew.desc = App.VmTrasyC.cTrasaC.pdesc;
             prNew.admin = App.VmTrasyC.cTrasaC.padmin;
-            long prlocalid = LocalData.InsertProjekt(prNew);
+            LocalData.InsertProjekt(prNew);
           }
           else
           {
@@ -253,7 +253,7 @@ namespace MarkerDatabase
           List<mySubor2Info> lSubory = await App.VmSuboryC.DownloadData("LINE", tlnew.tuid);
           foreach (mySubor2Info si in lSubory)
           {
-            string x = await App.VmSuboryC.SaveFile2Local(si, false);
+            await App.VmSuboryC.SaveFile2Local(si, false);
             // A file record is added only if none exists for the same uuid and file name, so
             // repeated downloads don't duplicate it.
             if (LocalData.SuboryCount(tlnew.tuid, si.fileName) == 0)
@@ -279,7 +279,7 @@ namespace MarkerDatabase
             lSubory = await App.VmSuboryC.DownloadData("MARKER", ml.muid);
             foreach (mySubor2Info si in lSubory)
             {
-              string x = await App.VmSuboryC.SaveFile2Local(si, false);
+              await App.VmSuboryC.SaveFile2Local(si, false);
               if (LocalData.SuboryCount(ml.muid, si.fileName) == 0)
                 LocalData.InsertSubor(new Subor(si));
             }
@@ -296,8 +296,6 @@ namespace MarkerDatabase
 
           MessageBox.Show("Download complete.", "MarkerDatabase", MessageBoxButton.OK, MessageBoxImage.Information);
 
-          // znova najst polozku
-          TrasaLocal2 tlnew2 = App.VmTrasyL.lTrasyL.FirstOrDefault(t => t.localid == tpom);
           App.VmTrasyL.RefreshTrasyL();
 
           // and if something was wrong, display

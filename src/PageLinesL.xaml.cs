@@ -21,11 +21,6 @@ namespace MarkerDatabase
 {
     public partial class PageLinesL : Page
     {
-        /// <summary>
-        /// Not read or assigned anywhere in this file.
-        /// </summary>
-        private ICollectionView Itemlist;
-
         public PageLinesL()
         {
             InitializeComponent();
@@ -483,10 +478,8 @@ namespace MarkerDatabase
                     bool dalej = true;
                     if (tc2 != null)
                     {
-                        string tcMD;
-                        tcMD = tc2.lastmodify.HasValue ? tc2.lastmodify.Value.ToLocalTime().ToString() : "";
-                        string tlMD;
-                        tlMD = item.lastmodify.HasValue ? item.lastmodify.Value.ToLocalTime().ToString() : "";
+                        string tcMD = tc2.lastmodify.HasValue ? tc2.lastmodify.Value.ToLocalTime().ToString() : "";
+                        string tlMD = item.lastmodify.HasValue ? item.lastmodify.Value.ToLocalTime().ToString() : "";
                         if (MessageBox.Show("Line " + item.tracename + " already exist in cloud database, overwrite it's data ?\n" +
                                                         "Local line modified: " + tlMD + "\n" +
                                                         "Cloud line modified: " + tcMD + "\n", "Line exist",
@@ -497,9 +490,8 @@ namespace MarkerDatabase
                     }
                     if (dalej)
                     {
-                        bool pom = false;
                         // Sends the markers currently held in App.VmMarkeryL along with the line.
-                        pom = await App.VmTrasyC.PosliTrasu(item, App.VmMarkeryL.lMarkeryL.ToList());
+                        bool pom = await App.VmTrasyC.PosliTrasu(item, App.VmMarkeryL.lMarkeryL.ToList());
                         if (pom)
                         {
                             MessageBox.Show("Line " + item.tracename + " sucesfully uploaded.");
@@ -613,7 +605,7 @@ namespace MarkerDatabase
         private void ColorPicker1_SelectedColorChanged(object sender, RoutedPropertyChangedEventArgs<Color?> e)
         {
             ColorPicker cp = sender as ColorPicker;
-            TrasaLocal2 l = (sender as ColorPicker).DataContext as TrasaLocal2;
+            TrasaLocal2 l = cp.DataContext as TrasaLocal2;
 
             // Selecting the row that holds the picker makes SelectedItem match the line being
             // recoloured. If the selection changes, SelectedItemChanged runs before the new colour
@@ -712,7 +704,7 @@ namespace MarkerDatabase
                 randomColor = System.Drawing.Color.FromKnownColor(randomColorName);
             }
 
-            return System.Windows.Media.Color.FromArgb((byte)randomColor.A, (byte)randomColor.R, (byte)randomColor.G, (byte)randomColor.B);
+            return System.Windows.Media.Color.FromArgb(randomColor.A, randomColor.R, randomColor.G, randomColor.B);
         }
     }
 }

@@ -121,10 +121,8 @@ namespace MarkerDatabase
                 List<MarkerLocal> lml = LocalData.GetMarkery(tl.localid);                
                 if (lml.Count > 0)
                 {
-                    double gpssirka = 0;
-                    double gpsdlzka = 0;
-                    gpssirka = Tools.VratGps(lml[0].gpssirka);
-                    gpsdlzka = Tools.VratGps(lml[0].gpsdlzka);
+                    double gpssirka = Tools.VratGps(lml[0].gpssirka);
+                    double gpsdlzka = Tools.VratGps(lml[0].gpsdlzka);
                     // A zero result on either axis is treated as no position.
                     if (gpssirka != 0 && gpsdlzka != 0)
                     {
@@ -144,10 +142,8 @@ namespace MarkerDatabase
         {
             if (ml != null)
             {
-                double gpssirka = 0;
-                double gpsdlzka = 0;                
-                gpssirka = Tools.VratGps(ml.gpssirka);
-                gpsdlzka = Tools.VratGps(ml.gpsdlzka);
+                double gpssirka = Tools.VratGps(ml.gpssirka);
+                double gpsdlzka = Tools.VratGps(ml.gpsdlzka);
                 if (gpssirka != 0 && gpsdlzka != 0)
                 {
                     mojaMapa.Center = new Microsoft.Maps.MapControl.WPF.Location(gpssirka, gpsdlzka);                    
@@ -165,7 +161,7 @@ namespace MarkerDatabase
                     Pushpin p = (Pushpin)z;
                     if (p != null)
                     {
-                        if ((long)((FrameworkElement)p).Tag == ml.localid)
+                        if ((long)p.Tag == ml.localid)
                         {                                                        
                             p.BorderThickness = new Thickness(5);
                             p.Background = new SolidColorBrush(Colors.Goldenrod);
@@ -277,10 +273,8 @@ namespace MarkerDatabase
                 List<MarkerLocal> lml = LocalData.GetMarkery(tl.localid).OrderBy(m => m.rownumber).ToList();
                 if(lml.Count > 0)
                 {
-                    double gpssirka = 0;
-                    double gpsdlzka = 0;
-                    gpssirka = Tools.VratGps(lml[0].gpssirka);
-                    gpsdlzka = Tools.VratGps(lml[0].gpsdlzka);
+                    double gpssirka = Tools.VratGps(lml[0].gpssirka);
+                    double gpsdlzka = Tools.VratGps(lml[0].gpsdlzka);
                     // Each drawn route recentres on its first marker. When several routes are
                     // drawn, the last one with a usable first marker wins.
                     if(gpssirka != 0 && gpsdlzka != 0) mojaMapa.Center = new Microsoft.Maps.MapControl.WPF.Location(gpssirka, gpsdlzka);

@@ -71,7 +71,7 @@ namespace MarkerDatabase
     }
 
     private void bClose_Click(object sender, RoutedEventArgs e)
-    { if (TestUnload()) App.mWindow.NavigateStart(); ;
+    { if (TestUnload()) App.mWindow.NavigateStart();
     }
 
     public bool TestUnload()
@@ -98,7 +98,6 @@ namespace MarkerDatabase
     private void SaveData()
     {
       bool save = false;
-      int i = 0;
       TrasaLocal2 targetLine = null;
       // Only ticked markers are saved; with none ticked the user is asked to tick some and nothing
       // else happens.
@@ -117,8 +116,7 @@ namespace MarkerDatabase
         // new-line path runs only when the dialog was not accepted.
         if (wnd2.DialogResult.Value)
         {
-          i = wnd2.selectedLineIndex;
-          targetLine = App.VmTrasyL.lTrasyL[i];
+          targetLine = App.VmTrasyL.lTrasyL[wnd2.selectedLineIndex];
           save = true;
         }
         else if (wnd2.newLine)

@@ -14,9 +14,7 @@ namespace MarkerDatabase
         public PageStart()
         {
             InitializeComponent();
-            string pom = "version ";
-            pom += Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            tbVerzia.Text = pom;
+            tbVerzia.Text = "version " + Assembly.GetExecutingAssembly().GetName().Version.ToString();
         }
 
         #endregion

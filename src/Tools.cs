@@ -157,7 +157,6 @@ namespace MarkerDatabase
                     decimal nStupne = Convert.ToDecimal(sStupne);
                     decimal nMinuty = Convert.ToDecimal(sMinuty);
                     decimal nZlomky = Convert.ToDecimal(sZlomky);
-                    minuty = 0;
                     minuty = nMinuty;
                     minuty += (nZlomky / 10000);
                     minuty /= 60;

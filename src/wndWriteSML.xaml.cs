@@ -251,8 +251,7 @@ namespace MarkerDatabase
             try
             {
                 chybaDat = "";
-                bool tzvsetky = false;
-                tzvsetky = rbAll.IsChecked.Value;
+                bool tzvsetky = rbAll.IsChecked.Value;
 
                 int i = 0;
 

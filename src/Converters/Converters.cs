@@ -15,8 +15,7 @@ namespace MarkerDatabase.Converters
             object r = "";
             if (value != null)
             {
-                r = (string)value;
-                r = ((string)r).Replace(";", "\r\n");
+                r = ((string)value).Replace(";", "\r\n");
 
             }
             return r;
@@ -27,8 +26,7 @@ namespace MarkerDatabase.Converters
             object r = "";
             if (value != null)
             {
-                r = (string)value;
-                r = ((string)r).Replace("\r\n", ";");
+                r = ((string)value).Replace("\r\n", ";");
 
             }
             return r;

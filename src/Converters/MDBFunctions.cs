@@ -25,8 +25,7 @@ namespace MarkerDatabase.Converters
                     decimal g2 = Convert.ToDecimal(g1);
                     decimal m2 = Convert.ToDecimal(m1);
                     decimal d2 = Convert.ToDecimal(d1);
-                    decimal d3 = new decimal(0);
-                    d3 = m2 + d2 / 10000;
+                    decimal d3 = m2 + d2 / 10000;
                     d3 = d3 / 60;
                     // Rounds the degree fraction to five decimal places before the whole degrees
                     // are added.

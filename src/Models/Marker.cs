@@ -278,9 +278,8 @@ namespace MarkerDatabase.Models
         /// </summary>
         public string ValidujData()
         {
-            string d = "";
             if (string.IsNullOrEmpty(markerid)) markerid = "0000000000";
-            return d;
+            return "";
         }
         public string chybaSML { get; set; }
         public MarkerLocal() { }

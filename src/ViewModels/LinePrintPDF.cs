@@ -64,14 +64,9 @@ namespace MarkerDatabase.ViewModels
 
                 XPdfFontOptions op = new XPdfFontOptions(PdfFontEncoding.Unicode, PdfFontEmbedding.Always);
                 XFont font = new XFont("Verdana", 4, XFontStyleEx.Regular, op);
-                XFont fontB = new XFont("Verdana", 4, XFontStyleEx.Bold, op);
                 XStringFormat format = new XStringFormat();
                 format.Alignment = XStringAlignment.Near;
                 format.LineAlignment = XLineAlignment.Center;
-
-                XStringFormat FormatRight = new XStringFormat();
-                FormatRight.Alignment = XStringAlignment.Far;
-                FormatRight.LineAlignment = XLineAlignment.Center;
 
                 Vstack vs = new Vstack();
                 vs.gfx = gfx;
@@ -160,11 +155,6 @@ namespace MarkerDatabase.ViewModels
                 }
                 else
                 {
-                    string radek = "";
-                    XBrush brushc = XBrushes.White;
-
-
-                    XRect rect0;
                     int izz = XZ + 12;
                     // There are 38 rows of 6 mm each, starting at y 52, so the last row ends at 52
                     // + 228 = 280. This matches the footer line.
@@ -176,7 +166,6 @@ namespace MarkerDatabase.ViewModels
                             MarkerLocal rr = lMarkers[ipag];
 
                             vs.SetRect(11, izz, 188, 6);
-                            rect0 = new XRect(11, izz, 188, 6);
                             vs.DrawTextH(rr.rownumber, 15);
                             vs.DrawTextH(rr.markerid, 30);
                             vs.DrawTextH(rr.markerdesc, 55);

@@ -102,7 +102,7 @@ namespace MarkerDatabase.ViewModels
 
         public MarkeryCVm()
         {
-            lMarkeryC = new ObservableCollection<MarkerCloud>(); ;
+            lMarkeryC = new ObservableCollection<MarkerCloud>();
         }
         /// <summary>
         /// Any failure, whether a missing login, an HTTP error or bad JSON, is shown as a message
@@ -124,10 +124,6 @@ namespace MarkerDatabase.ViewModels
         // Load markers from web service
         public async Task<ObservableCollection<MarkerCloud>> Load_TC(Guid tuidTrasy)
         {
-            bool nacital = false;
-            string errMessage = "";
-
-
             // Both name and password must be non-empty. This throws before DataLoading is set and
             // before any request is made.
             if (string.IsNullOrEmpty(App.VmParametre.CloudMeno) || string.IsNullOrEmpty(App.VmParametre.CloudHeslo))

@@ -204,7 +204,7 @@ namespace MarkerDatabase.ViewModels
 
         public MarkeryLVm()
         {
-            lMarkeryL = new ObservableCollection<MarkerLocal>(); ;
+            lMarkeryL = new ObservableCollection<MarkerLocal>();
         }
         public async void LoadDataLocal(long trasaid)
         {
@@ -213,7 +213,7 @@ namespace MarkerDatabase.ViewModels
                 // IsDataLoaded turns true only after Load_TL returns. On an exception it stays
                 // false and the list is emptied.
                 IsDataLoaded = false;
-                bool ret = await Load_TL(trasaid);
+                await Load_TL(trasaid);
                 IsDataLoaded = true;
             }
             catch (Exception ee)
@@ -224,9 +224,6 @@ namespace MarkerDatabase.ViewModels
         //  Nacitava markery z internej databazy
         public async Task<bool> Load_TL(long trasaid)
         {
-            bool nacital = false;
-            string errMessage = "";
-
             DataLoading = true;
 
             // Load_TL contains no await, so this query runs synchronously on the caller's thread.

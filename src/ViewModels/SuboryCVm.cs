@@ -234,8 +234,7 @@ namespace MarkerDatabase.ViewModels
                 {
                     String jsonString = await response.Content.ReadAsStringAsync();
                     DataLoading = false;
-                    String returnString = Newtonsoft.Json.JsonConvert.DeserializeObject<String>(jsonString);
-                    return returnString;
+                    return Newtonsoft.Json.JsonConvert.DeserializeObject<String>(jsonString);
                 }
                 else
                 {

@@ -176,9 +176,6 @@ namespace MarkerDatabase.ViewModels
         /// </summary>
         private async Task<ObservableCollection<Subor>> Load_Local(string prepoj, Guid prepojid)
         {
-            bool nacital = false;
-            string errMessage = "";
-
             DataLoading = true;
 
             ObservableCollection<Subor> ret = new ObservableCollection<Subor>(LocalData.GetSubory(prepojid.ToString()));

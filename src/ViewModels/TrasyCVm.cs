@@ -160,8 +160,6 @@ namespace MarkerDatabase.ViewModels
         }
         private async Task<ObservableCollection<TrasaCloud2>> Load_TC()
         {
-            bool nacital = false;
-            String errMessage = "";
             // Empty name or password throws before anything is sent to the service.
             if (String.IsNullOrEmpty(App.VmParametre.CloudMeno) || String.IsNullOrEmpty(App.VmParametre.CloudHeslo))
             {
@@ -207,8 +205,6 @@ namespace MarkerDatabase.ViewModels
         }
         private async Task<ObservableCollection<ProjectCloud>> Load_PC()
         {
-            bool nacital = false;
-            String errMessage = "";
             if (String.IsNullOrEmpty(App.VmParametre.CloudMeno) || String.IsNullOrEmpty(App.VmParametre.CloudHeslo))
             {
                 throw new Exception("nie je zadane meno a heslo");

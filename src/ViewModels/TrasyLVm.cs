@@ -189,7 +189,7 @@ namespace MarkerDatabase.ViewModels
         {
             try
             {
-                bool ret =  await this.Load_TL();
+                await this.Load_TL();
             }
             catch (Exception)
             {
